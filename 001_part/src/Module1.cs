@@ -267,7 +267,7 @@ internal partial class Module1
     }
     internal static unsafe std.SortedMapTree.const_iterator* AdvanceSortedMapIteratorB(std.SortedMapTree.const_iterator* iterator)
     {
-      dta(iterator);
+      dsd(iterator);
       return iterator;
     }
     internal static unsafe void FreeAllocatorUintsJd(std.AllocatorJd* allocator, uint* _Ptr, uint count)
@@ -282,7 +282,7 @@ internal partial class Module1
     }
     internal static unsafe std.SetTree.const_iterator* AdvanceSetTreeIteratorB(std.SetTree.const_iterator* iterator)
     {
-      dtd(iterator);
+      dsp(iterator);
       return iterator;
     }
     internal static unsafe void FreeAllocatorElementsJh(std.NativeBlockJh* allocator, std.ElementIb* _Ptr, uint count)
@@ -869,7 +869,7 @@ internal partial class Module1
     {
       System.Windows.Forms.Application.EnableVisualStyles();
       System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-      System.Windows.Forms.Application.Run((global::System.Windows.Forms.Form)new global::orvis.Form1());
+      System.Windows.Forms.Application.Run((global::System.Windows.Forms.Form)new global::SegParamTester.Form1());
       return 0;
     }
     /// <summary>
