@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.IO;
 
@@ -756,6 +757,136 @@ namespace SegParamTester
         #endregion
 
         #region Events
+        unsafe private void Form1_Load(object sender, EventArgs e)
+        {
+            theSegmenter = orvis.Segment.create();
+        }
+
+        private static readonly String[] imageExtensions = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff" };
+
+        /// <summary>
+        /// Lists the images of the folder in the path box by name. The box raises TextChanged on every
+        /// key, so a path that is not, or not yet, a folder just leaves the list empty.
+        /// </summary>
+        private void UpdateListView()
+        {
+            listViewImages.Items.Clear();
+            if (!Directory.Exists(textBoxPath.Text))
+                return;
+            List<String> names = new List<String>();
+            foreach (String file in Directory.GetFiles(textBoxPath.Text)) {
+                if (Array.IndexOf(imageExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
+                    names.Add(Path.GetFileName(file));
+            }
+            names.Sort(StringComparer.OrdinalIgnoreCase);
+            foreach (String name in names)
+                listViewImages.Items.Add(name);
+        }
+
+        /// <summary>
+        /// Reads the selected image, shows it in the Preview tab and hands the segmenter a gray copy.
+        /// The file is read through a stream: libgdiplus takes a path as it is, backslashes and all.
+        /// </summary>
+        unsafe private void loadImage()
+        {
+            using (FileStream stream = new FileStream(selectedImageName, FileMode.Open, FileAccess.Read))
+            using (Image image = Image.FromStream(stream))
+                loadedImage = new Bitmap(image);
+            pbPreview.Image = loadedImage;
+            tabOutputs.SelectedTab = tabPreview;
+
+            int width = loadedImage.Width, height = loadedImage.Height;
+            originalImage = theSegmenter->newOriginal(width, height);
+            BitmapData data = loadedImage.LockBits(new Rectangle(0, 0, width, height),
+                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            for (int y = 0; y < height; y++) {
+                byte* row = (byte*)data.Scan0 + y * data.Stride;
+                for (int x = 0; x < width; x++)
+                    originalImage->pixels[y * width + x] = (byte)((row[4 * x + 2] * 299 + row[4 * x + 1] * 587 + row[4 * x] * 114 + 500) / 1000);
+            }
+            loadedImage.UnlockBits(data);
+            imageLoaded = true;
+        }
+
+        unsafe private void cmdRunSnake_Click(object sender, EventArgs e)
+        {
+            if (String.IsNullOrEmpty(selectedImageName))
+                return;
+            if (!imageLoaded)
+                loadImage();
+
+            snakedImage = theSegmenter->runSnake((double)parSnBal.Value, (double)parSnEdge.Value,
+                (int)parPGCflatSmooth.Value, (int)parPGCedgeSmooth.Value);
+            pbSnakeOutput.Image = toBitmap(snakedImage, null);
+            tabOutputs.SelectedTab = tabSnakeOutput;
+            imageSnaked = true;
+            updateImageOutofdatenessInfo();
+        }
+
+        /// <summary>
+        /// The graphcut works from the snake's result, so an out-of-date snake is run again first.
+        /// </summary>
+        unsafe private void cmdRunGraphcut_Click(object sender, EventArgs e)
+        {
+            if (String.IsNullOrEmpty(selectedImageName))
+                return;
+            if (!imageSnaked)
+                cmdRunSnake_Click(sender, e);
+
+            segmentedImage = theSegmenter->runGraphcut((double)parGChalf.Value, (double)parGCsigma.Value,
+                (double)parGCsmooth.Value);
+            originalImageSegmentedSize = theSegmenter->originalSegmentedSize;
+            imageGraphcutted = true;
+            showFinalResult();
+            updateImageOutofdatenessInfo();
+        }
+
+        private void chkboxShowGC_CheckedChanged(object sender, EventArgs e)
+        {
+            if (imageGraphcutted)
+                showFinalResult();
+        }
+
+        /// <summary>
+        /// With segmentation info, the image in gray with the object's border in red; without, the
+        /// segmentation itself.
+        /// </summary>
+        unsafe private void showFinalResult()
+        {
+            if (chkboxShowGC.Checked)
+                pbFinalResult.Image = toBitmap(originalImageSegmentedSize, segmentedImage);
+            else
+                pbFinalResult.Image = toBitmap(segmentedImage, null);
+            tabOutputs.SelectedTab = tabFinalResult;
+        }
+
+        /// <summary>
+        /// Draws a segmenter image in gray. Given a segmentation of the same size, its border pixels
+        /// (object pixels next to background or to the image's edge) are drawn in red.
+        /// </summary>
+        unsafe private static Bitmap toBitmap(orvis.Image* image, orvis.Image* segmentation)
+        {
+            int width = image->width, height = image->height;
+            Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height),
+                ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+            for (int y = 0; y < height; y++) {
+                byte* row = (byte*)data.Scan0 + y * data.Stride;
+                for (int x = 0; x < width; x++) {
+                    byte gray = image->pixels[y * width + x];
+                    bool border = segmentation != null && segmentation->pixels[y * width + x] != 0
+                        && (x == 0 || y == 0 || x == width - 1 || y == height - 1
+                            || segmentation->pixels[y * width + x - 1] == 0 || segmentation->pixels[y * width + x + 1] == 0
+                            || segmentation->pixels[(y - 1) * width + x] == 0 || segmentation->pixels[(y + 1) * width + x] == 0);
+                    row[3 * x] = border ? (byte)0 : gray;
+                    row[3 * x + 1] = border ? (byte)0 : gray;
+                    row[3 * x + 2] = border ? (byte)255 : gray;
+                }
+            }
+            bitmap.UnlockBits(data);
+            return bitmap;
+        }
+
         private void chooseFolder_Click(object sender, EventArgs e)
         {
             // Set the initial folder to the last selected folder
@@ -898,8 +1029,13 @@ namespace SegParamTester
         }
         #endregion
 
-        protected override void Dispose(bool disposing)
+        protected override unsafe void Dispose(bool disposing)
         {
+            // The segmenter and every image it handed out live exactly as long as the form.
+            if (theSegmenter != null) {
+                orvis.Segment.destroy(theSegmenter);
+                theSegmenter = null;
+            }
             if (disposing)
             {
                 if (components != null)
