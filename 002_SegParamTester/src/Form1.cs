@@ -585,7 +585,7 @@ namespace SegParamTester
             10,
             0,
             0,
-            -2147483648});
+            -2147352576});
             this.parSnEdge.ValueChanged += new System.EventHandler(this.snakeParChange);
             // 
             // parSnBal
