@@ -862,14 +862,15 @@ namespace SegParamTester
 
         /// <summary>
         /// Draws a segmenter image in gray. Given a segmentation of the same size, its border pixels
-        /// (object pixels next to background or to the image's edge) are drawn in red.
+        /// (object pixels next to background or to the image's edge) are drawn in red. The bitmap is
+        /// 32-bit ARGB: libgdiplus left a 24-bit one built this way blank on screen.
         /// </summary>
         unsafe private static Bitmap toBitmap(orvis.Image* image, orvis.Image* segmentation)
         {
             int width = image->width, height = image->height;
-            Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
             BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height),
-                ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+                ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
             for (int y = 0; y < height; y++) {
                 byte* row = (byte*)data.Scan0 + y * data.Stride;
                 for (int x = 0; x < width; x++) {
@@ -878,9 +879,7 @@ namespace SegParamTester
                         && (x == 0 || y == 0 || x == width - 1 || y == height - 1
                             || segmentation->pixels[y * width + x - 1] == 0 || segmentation->pixels[y * width + x + 1] == 0
                             || segmentation->pixels[(y - 1) * width + x] == 0 || segmentation->pixels[(y + 1) * width + x] == 0);
-                    row[3 * x] = border ? (byte)0 : gray;
-                    row[3 * x + 1] = border ? (byte)0 : gray;
-                    row[3 * x + 2] = border ? (byte)255 : gray;
+                    ((uint*)row)[x] = border ? 0xFFFF0000u : 0xFF000000u | gray * 0x010101u;
                 }
             }
             bitmap.UnlockBits(data);
