@@ -83,6 +83,8 @@ namespace SegParamTester
         private bool imageGraphcutted = false;
 
         private System.ComponentModel.IContainer components;
+
+        private static readonly String[] imageExtensions = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff" };
         #endregion
 
         #region Init and Dispose
@@ -761,8 +763,6 @@ namespace SegParamTester
         {
             theSegmenter = orvis.Segment.create();
         }
-
-        private static readonly String[] imageExtensions = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff" };
 
         /// <summary>
         /// Lists the images of the folder in the path box by name. The box raises TextChanged on every
