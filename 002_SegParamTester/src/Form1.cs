@@ -587,7 +587,7 @@ namespace SegParamTester
             10,
             0,
             0,
-            -2147352576});
+            -2147483648});
             this.parSnEdge.ValueChanged += new System.EventHandler(this.snakeParChange);
             // 
             // parSnBal

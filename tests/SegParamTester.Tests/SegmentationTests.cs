@@ -46,6 +46,24 @@ namespace SegParamTester.Tests
         }
 
         [Fact]
+        public void SnakeAndGraphCutKeepBothOfTwoDisks()
+        {
+            using (Form1 form = FormHarness.Open())
+            {
+                // Disks at (50, 60) and (170, 60).
+                FormHarness.Select(form, FormHarness.Picture(220, 120, (x, y) =>
+                    FormHarness.Distance(x + 30, y) <= 30 || FormHarness.Distance(x - 90, y) <= 30 ? 40 : 220), "radioFullSeg");
+                Bitmap snake = FormHarness.Shown(form, "pbSnakeOutput"), bare = Segmentation(form);
+
+                foreach (bool left in new[] { true, false })
+                {
+                    Assert.InRange(FormHarness.Count(snake, (x, y, c) => x < 110 == left && Inside(c)), 0.9 * DiskArea, 1.1 * DiskArea);
+                    Assert.InRange(FormHarness.Count(bare, (x, y, c) => x < 110 == left && c.R == 255), 0.85 * DiskArea, 1.15 * DiskArea);
+                }
+            }
+        }
+
+        [Fact]
         public void RunSnakeNeedsASelectionAndLoadsTheImageFirst()
         {
             using (Form1 form = FormHarness.Open())
@@ -105,9 +123,12 @@ namespace SegParamTester.Tests
                 Assert.Equal(0, bare.GetPixel(80, 60).R);
                 Assert.Equal(255, bare.GetPixel(70, 60).R);
 
-                FormHarness.Find<NumericUpDown>(form, "parGCsmooth").Value = 1000000;
+                // At the default smoothness the speck's short border costs more than calling it object.
+                FormHarness.Find<NumericUpDown>(form, "parGCsmooth").Value = 50000;
                 FormHarness.Click(form, "cmdRunGraphcut");
-                Assert.Equal(255, Segmentation(form).GetPixel(80, 60).R);
+                bare = Segmentation(form);
+                Assert.Equal(255, bare.GetPixel(80, 60).R);
+                Assert.Equal(255, bare.GetPixel(70, 60).R);
             }
         }
 
