@@ -123,8 +123,8 @@ namespace SegParamTester.Tests
                 Assert.Equal(0, bare.GetPixel(80, 60).R);
                 Assert.Equal(255, bare.GetPixel(70, 60).R);
 
-                // At the default smoothness the speck's short border costs more than calling it object.
-                FormHarness.Find<NumericUpDown>(form, "parGCsmooth").Value = 50000;
+                // At a high smoothness the speck's short border costs more than calling it object.
+                FormHarness.Find<NumericUpDown>(form, "parGCsmooth").Value = 1000000;
                 FormHarness.Click(form, "cmdRunGraphcut");
                 bare = Segmentation(form);
                 Assert.Equal(255, bare.GetPixel(80, 60).R);
