@@ -344,10 +344,10 @@ internal partial class Module1
       {
         do 
         {
-          FreeSetTreeNodes(tree, *(std.RedBlackTreeA._Node**)(((IntPtr)node) + 8));
+          FreeSetTreeNodes(tree, (std.RedBlackTreeA._Node*)(*(int*)(((IntPtr)node) + 8)));
           // The left link is read before the node is deleted; reading it afterwards would touch
           // freed memory.
-          node = *(std.RedBlackTreeA._Node**)(((IntPtr)node) + 0);
+          node = (std.RedBlackTreeA._Node*)(*(int*)(((IntPtr)node) + 0));
           delete((void*)_Rootnode);
           _Rootnode = node;
         }
@@ -366,8 +366,8 @@ internal partial class Module1
       {
         do 
         {
-          FreeSortedMapNodes(tree, *(std.RedBlackTreeB._Node**)(((IntPtr)node) + 8));
-          node = *(std.RedBlackTreeB._Node**)(((IntPtr)node) + 0);
+          FreeSortedMapNodes(tree, (std.RedBlackTreeB._Node*)(*(int*)(((IntPtr)node) + 8)));
+          node = (std.RedBlackTreeB._Node*)(*(int*)(((IntPtr)node) + 0));
           delete((void*)_Rootnode);
           _Rootnode = node;
         }
@@ -1070,8 +1070,8 @@ internal partial class Module1
       {
         do 
         {
-          FreeMapKcNodes(map, *(std.TreeLj._Node**)(((IntPtr)node) + 8));
-          node = *(std.TreeLj._Node**)(((IntPtr)node) + 0);
+          FreeMapKcNodes(map, (std.TreeLj._Node*)(*(int*)(((IntPtr)node) + 8)));
+          node = (std.TreeLj._Node*)(*(int*)(((IntPtr)node) + 0));
           delete((void*)_Rootnode);
           _Rootnode = node;
         }

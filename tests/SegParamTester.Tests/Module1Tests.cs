@@ -86,6 +86,14 @@ namespace SegParamTester.Tests
             position[1] = (int)only;
             Module1.AdvanceSetTreeIteratorB((std.SetTree.const_iterator*)position);
             Assert.Equal((int)setHead, position[1]);
+
+            // Freeing the nodes follows the same 4-byte links and stops at the heads.
+            byte* kcHead = Block(24);
+            *(kcHead + 21) = 1;
+            Module1.FreeSortedMapNodes(null, (std.RedBlackTreeB._Node*)b);
+            Module1.FreeSetTreeNodes(null, (std.RedBlackTreeA._Node*)only);
+            Module1.FreeMapKcNodes(null, (std.TreeLj._Node*)Node(21, kcHead, kcHead, kcHead));
+            Assert.Equal(new[] { 1, 1, 1 }, new int[] { *(head + 21), *(setHead + 41), *(kcHead + 21) });
         }
 
         [Fact]
