@@ -1024,7 +1024,7 @@ namespace SegParamTester
             // Writes to a fixed relative name, so each save replaces the previous file in the
             // process's current directory. An empty picture box saves nothing.
             if (((PictureBox)sender).Image != null)
-                ((PictureBox)sender).Image.Save("output.bmp");
+                ((PictureBox)sender).Image.Save("output.bmp", ImageFormat.Bmp);
         }
         #endregion
 

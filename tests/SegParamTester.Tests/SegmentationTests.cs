@@ -170,6 +170,7 @@ namespace SegParamTester.Tests
                 {
                     Environment.CurrentDirectory = previous;
                 }
+                Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(folder, "output.bmp")), 0, 2));
                 using (Bitmap saved = new Bitmap(Path.Combine(folder, "output.bmp")))
                     Assert.Equal(255, saved.GetPixel(80, 60).R);
             }
