@@ -36,7 +36,7 @@ internal partial class Module1
     /// orvis.Measure's destructor. A Measure owns nothing beyond its own block, which the caller
     /// deletes afterwards, so there is nothing to release here.
     /// </summary>
-    internal static unsafe void dvx(Measure* measure)
+    internal static unsafe void DestroyMeasure(Measure* measure)
     {
       return;
     }

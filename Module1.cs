@@ -144,14 +144,14 @@ internal partial class Module1
         return false;
       }
       // 134217727 * 32 = 4294967264 still fits in 32 bits; one more element would wrap the byte
-      // count, so djm() handles larger requests.
+      // count, so ThrowVectorTooLong() handles larger requests.
       if (134217727U < _Capacity)
       {
-        djm();
+        ThrowVectorTooLong();
       }
       // Last starts equal to first (size 0) and end = first + capacity * 32. For example, capacity
       // 3 at address 1000 gives end 1096.
-      std.VectorElement* first = djo((std.NativeBlockGf*)(((IntPtr)vector) + 8), _Capacity);
+      std.VectorElement* first = AllocateVectorElements((std.NativeBlockGf*)(((IntPtr)vector) + 8), _Capacity);
       *(int*)(((IntPtr)vector) + 12) = (int)first;
       *(int*)(((IntPtr)vector) + 16) = (int)first;
       *(int*)(((IntPtr)vector) + 20) = (int)_Capacity * 32 + (int)first;
@@ -175,7 +175,7 @@ internal partial class Module1
     }
     internal static unsafe std.SortedMapTree.const_iterator* AdvanceSortedMapIterator(std.SortedMapTree.const_iterator* iterator)
     {
-      dsd(iterator);
+      StepSortedMapIterator(iterator);
       return iterator;
     }
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -200,7 +200,7 @@ internal partial class Module1
     }
     internal static unsafe std.SetTree.const_iterator* AdvanceSetTreeIterator(std.SetTree.const_iterator* iterator)
     {
-      dsp(iterator);
+      StepSetTreeIterator(iterator);
       return iterator;
     }
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -267,7 +267,7 @@ internal partial class Module1
     }
     internal static unsafe std.SortedMapTree.const_iterator* AdvanceSortedMapIteratorB(std.SortedMapTree.const_iterator* iterator)
     {
-      dsd(iterator);
+      StepSortedMapIterator(iterator);
       return iterator;
     }
     internal static unsafe void FreeAllocatorUintsJd(std.AllocatorJd* allocator, uint* _Ptr, uint count)
@@ -282,7 +282,7 @@ internal partial class Module1
     }
     internal static unsafe std.SetTree.const_iterator* AdvanceSetTreeIteratorB(std.SetTree.const_iterator* iterator)
     {
-      dsp(iterator);
+      StepSetTreeIterator(iterator);
       return iterator;
     }
     internal static unsafe void FreeAllocatorElementsJh(std.NativeBlockJh* allocator, std.ElementIb* _Ptr, uint count)
@@ -500,7 +500,7 @@ internal partial class Module1
     }
     internal static unsafe std.ElementIb* CopyRangeToElements(std.RangeAllocator* allocator, std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr)
     {
-      return dul(_First, _Last, _Ptr, (std.NativeBlockJh*)(((IntPtr)allocator) + 8));
+      return CopyMapValuesToElements(_First, _Last, _Ptr, (std.NativeBlockJh*)(((IntPtr)allocator) + 8));
     }
     /// <summary>
     /// Three-way partition of 8-byte entries. Each entry has a byte at offset 0 and a signed int
@@ -799,15 +799,15 @@ internal partial class Module1
       return;
    }
     /// <summary>
-    /// The Measure pointer is at offset 4. dvx runs on it before the memory is released; a null
-    /// pointer skips both.
+    /// The Measure pointer is at offset 4. DestroyMeasure runs on it before the memory is released;
+    /// a null pointer skips both.
     /// </summary>
     internal static unsafe void ReleaseMeasureHolder(std.MeasureHolder* holder)
     {
       orvis.Measure* measure = (orvis.Measure*)(*(int*)(((IntPtr)holder) + 4));
       if (measure != null)
       {
-        dvx(measure);
+        DestroyMeasure(measure);
         delete((void*)measure);
       }
       return;
@@ -955,8 +955,8 @@ internal partial class Module1
     }
     /// <summary>
     /// Compares up to _N0 characters of the record, starting at _Off, with _Count characters at
-    /// _Ptr. An offset past the record's size goes to cib(). _N0 is clamped to the characters left
-    /// after _Off.
+    /// _Ptr. An offset past the record's size goes to ThrowInvalidStringPosition(). _N0 is clamped
+    /// to the characters left after _Off.
     /// </summary>
     internal static unsafe int CompareStringRecord(std.StringRecord* record, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
     {
@@ -965,7 +965,7 @@ internal partial class Module1
       uint size = (uint)*(int*)(((IntPtr)record) + 20);
       if (size < _Off)
       {
-        cib();
+        ThrowInvalidStringPosition();
       }
       available = size - _Off;
       if (available < _N0)
@@ -991,7 +991,7 @@ internal partial class Module1
       {
         data = (sbyte*)(((IntPtr)record) + 4);
       }
-      compared = (uint)ebw(data + (int)_Off, _Ptr, compareCount);
+      compared = (uint)CompareChars(data + (int)_Off, _Ptr, compareCount);
       if (compared != 0U)
       {
         result = (int)compared;
@@ -1084,9 +1084,9 @@ internal partial class Module1
       return (std.TreeLj._Node**)(*(int*)(((IntPtr)map) + 24) + 4);
     }
     /// <summary>
-    /// Returns null if no file was attached, if dzd fails or if fclose fails. fclose is still
-    /// attempted after a dzd failure, and the fields are reset in every case so the stream always
-    /// reads as closed.
+    /// Returns null if no file was attached, if EndFileStreamWrite fails or if fclose fails. fclose
+    /// is still attempted after an EndFileStreamWrite failure, and the fields are reset in every
+    /// case so the stream always reads as closed.
     /// </summary>
     internal static unsafe std.FileStream* CloseFileStream(std.FileStream* stream)
     {
@@ -1097,7 +1097,7 @@ internal partial class Module1
       }
       else
       {
-        if (!dzd(stream))
+        if (!EndFileStreamWrite(stream))
         {
           result = null;
         }
@@ -1108,7 +1108,7 @@ internal partial class Module1
       }
       *(sbyte*)(((IntPtr)stream) + 72) = 0;
       *(sbyte*)(((IntPtr)stream) + 65) = 0;
-      dsz((std.StreamBase*)stream);
+      InitializeStreamBuffers((std.StreamBase*)stream);
       *(int*)(((IntPtr)stream) + 76) = 0;
       *(int*)(((IntPtr)stream) + 68) = DefaultStreamMode;
       *(int*)(((IntPtr)stream) + 60) = 0;
@@ -1126,7 +1126,7 @@ internal partial class Module1
       int isOpen = ((_Which == std.FileStream._Initfl._Openfl)?1:0);
       *(sbyte*)(((IntPtr)stream) + 72) = (sbyte)isOpen;
       *(sbyte*)(((IntPtr)stream) + 65) = 0;
-      dsz((std.StreamBase*)stream);
+      InitializeStreamBuffers((std.StreamBase*)stream);
       if (_File != null)
       {
         bufferAddress = (sbyte**)(((IntPtr)_File) + 8);
@@ -1187,7 +1187,7 @@ internal partial class Module1
     /// <summary>
     /// Records are 28 bytes. Adding offset (_Dest - _First) to each source pointer gives the record
     /// at the same index in the destination. For example, 3 records end 84 bytes past _Dest. The
-    /// arguments 0 and uint.MaxValue ask cmb for the whole source text.
+    /// arguments 0 and uint.MaxValue ask ConstructStringRecord for the whole source text.
     /// </summary>
     internal static unsafe std.StringRecord* MoveStringRecordRange(std.StringRecord* _First, std.StringRecord* _Last, std.StringRecord* _Dest)
     {
@@ -1199,7 +1199,7 @@ internal partial class Module1
         offset = (std.StringRecord*)(((((ulong)_Dest) - ((ulong)_First))));
         do 
         {
-          cmb((std.StringRecord*)(((ulong)offset) + ((ulong)source)), source, 0U, uint.MaxValue);
+          ConstructStringRecord((std.StringRecord*)(((ulong)offset) + ((ulong)source)), source, 0U, uint.MaxValue);
           source = (std.StringRecord*)(((IntPtr)source) + 28);
         }
         while (source != _Last);

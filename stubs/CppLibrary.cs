@@ -45,18 +45,18 @@ internal partial class Module1
       }
       *(int*)(iterator + 4) = node;
     }
-    internal static unsafe void dsd(std.SortedMapTree.const_iterator* iterator)
+    internal static unsafe void StepSortedMapIterator(std.SortedMapTree.const_iterator* iterator)
     {
       StepTreeIterator((IntPtr)iterator, 21);
     }
-    internal static unsafe void dsp(std.SetTree.const_iterator* iterator)
+    internal static unsafe void StepSetTreeIterator(std.SetTree.const_iterator* iterator)
     {
       StepTreeIterator((IntPtr)iterator, 41);
     }
     /// <summary>
     /// Copies the map's values in key order into 8-byte entries: the key byte at +0, the int at +4.
     /// </summary>
-    internal static unsafe std.ElementIb* dul(std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr, std.NativeBlockJh* allocator)
+    internal static unsafe std.ElementIb* CopyMapValuesToElements(std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr, std.NativeBlockJh* allocator)
     {
       std.SortedMapTree.const_iterator* position = (std.SortedMapTree.const_iterator*)&_First;
       int last = *(int*)(((IntPtr)(&_Last)) + 4);
@@ -66,11 +66,11 @@ internal partial class Module1
         *(byte*)_Ptr = *(byte*)(node + 12);
         *(int*)(((IntPtr)_Ptr) + 4) = *(int*)(node + 16);
         _Ptr = (std.ElementIb*)(((IntPtr)_Ptr) + 8);
-        dsd(position);
+        StepSortedMapIterator(position);
       }
       return _Ptr;
     }
-    internal static unsafe std.VectorElement* djo(std.NativeBlockGf* allocator, uint count)
+    internal static unsafe std.VectorElement* AllocateVectorElements(std.NativeBlockGf* allocator, uint count)
     {
       if (count > uint.MaxValue / 32U)
       {
@@ -78,15 +78,15 @@ internal partial class Module1
       }
       return (std.VectorElement*)@new(count * 32U);
     }
-    internal static void djm()
+    internal static void ThrowVectorTooLong()
     {
       throw new InvalidOperationException("vector too long");
     }
-    internal static void cib()
+    internal static void ThrowInvalidStringPosition()
     {
       throw new ArgumentOutOfRangeException(null, "invalid string position");
     }
-    internal static unsafe int ebw(sbyte* _First1, sbyte* _First2, uint _Count)
+    internal static unsafe int CompareChars(sbyte* _First1, sbyte* _First2, uint _Count)
     {
       for (uint i = 0U; i < _Count; i++)
       {
@@ -102,12 +102,12 @@ internal partial class Module1
     /// Builds the record at dest from min(_Count, size - _Off) characters of _Right starting at _Off.
     /// Up to 15 characters stay inline at +4; more go to a heap block one byte longer than the capacity.
     /// </summary>
-    internal static unsafe std.StringRecord* cmb(std.StringRecord* dest, std.StringRecord* _Right, uint _Off, uint _Count)
+    internal static unsafe std.StringRecord* ConstructStringRecord(std.StringRecord* dest, std.StringRecord* _Right, uint _Off, uint _Count)
     {
       uint size = (uint)*(int*)(((IntPtr)_Right) + 20);
       if (size < _Off)
       {
-        cib();
+        ThrowInvalidStringPosition();
       }
       uint count = Math.Min(_Count, size - _Off);
       sbyte* source;
@@ -141,7 +141,7 @@ internal partial class Module1
     /// Points the six buffer-pointer fields (+16, +20, +32, +36, +48, +52) at the stream's own fields
     /// +8, +12, +24, +28, +40, +44 and zeroes those.
     /// </summary>
-    internal static unsafe void dsz(std.StreamBase* stream)
+    internal static unsafe void InitializeStreamBuffers(std.StreamBase* stream)
     {
       for (int field = 8; field <= 40; field += 16)
       {
@@ -156,7 +156,7 @@ internal partial class Module1
     /// written (+65); otherwise the attached file (+76) is flushed.
     /// </summary>
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool dzd(std.FileStream* stream)
+    internal static unsafe bool EndFileStreamWrite(std.FileStream* stream)
     {
       if (*(int*)(((IntPtr)stream) + 60) == 0 || *(sbyte*)(((IntPtr)stream) + 65) == 0)
       {
