@@ -14,7 +14,7 @@ internal struct DoublePair
 
 namespace orvis
 {
-    /// <summary>The comparator IntroSortPairs takes; it holds no state and is never consulted.</summary>
+    /// <summary>The comparator PartitionPairs takes; it holds no state and is never consulted.</summary>
     internal struct Pair_greater { }
 
     /// <summary>A measure as ReleaseMeasureHolder frees it; it owns no further storage.</summary>

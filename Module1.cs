@@ -91,7 +91,7 @@ internal partial class Module1
     /// Reads the head node pointer stored at tree + 24 and returns its link at offset 4. That is
     /// the parent slot, as in GetNodeParentLink, and for the head it refers to the root.
     /// </summary>
-    internal static unsafe std.RedBlackTreeA._Node** GetSetTreeHeadLink(std.SetTree* tree)
+    internal static unsafe std.RedBlackTreeA._Node** GetSetTreeRootLink(std.SetTree* tree)
     {
       return (std.RedBlackTreeA._Node**)(*(int*)(((IntPtr)tree) + 24) + 4);
     }
@@ -120,7 +120,7 @@ internal partial class Module1
     {
       return (std.RedBlackTreeB._Node**)(((IntPtr)_Pnode) + 8);
     }
-    internal static unsafe std.RedBlackTreeB._Node** GetSortedMapHeadLink(std.SortedMapTree* tree)
+    internal static unsafe std.RedBlackTreeB._Node** GetSortedMapRootLink(std.SortedMapTree* tree)
     {
       return (std.RedBlackTreeB._Node**)(*(int*)(((IntPtr)tree) + 24) + 4);
     }
@@ -151,7 +151,7 @@ internal partial class Module1
       }
       // Last starts equal to first (size 0) and end = first + capacity * 32. For example, capacity
       // 3 at address 1000 gives end 1096.
-      std.VectorElement* first = AllocateVectorElements((std.NativeBlockGf*)(((IntPtr)vector) + 8), _Capacity);
+      std.VectorElement* first = AllocateVectorElements((std.AllocatorGf*)(((IntPtr)vector) + 8), _Capacity);
       *(int*)(((IntPtr)vector) + 12) = (int)first;
       *(int*)(((IntPtr)vector) + 16) = (int)first;
       *(int*)(((IntPtr)vector) + 20) = (int)_Capacity * 32 + (int)first;
@@ -223,7 +223,7 @@ internal partial class Module1
     {
       return (std.RedBlackTreeA._Node*)(*(int*)(((IntPtr)iterator) + 4));
     }
-    internal static unsafe sbyte* GetNodeIsNilFlagPointerC(std.RedBlackTreeA._Node* _Pnode)
+    internal static unsafe sbyte* GetNodeColorPointer(std.RedBlackTreeA._Node* _Pnode)
     {
       return (sbyte*)(((IntPtr)_Pnode) + 40);
     }
@@ -232,9 +232,10 @@ internal partial class Module1
       return (std.RedBlackTreeA._Node**)(((IntPtr)_Pnode) + 4);
     }
     /// <summary>
-    /// Same head node, but the link at offset 8, the head's right slot.
+    /// Same head node, but the link at offset 8, the head's right slot, which refers to the largest
+    /// node.
     /// </summary>
-    internal static unsafe std.RedBlackTreeA._Node** GetSetTreeHeadLinkB(std.SetTree* tree)
+    internal static unsafe std.RedBlackTreeA._Node** GetSetTreeRightmostLink(std.SetTree* tree)
     {
       return (std.RedBlackTreeA._Node**)(*(int*)(((IntPtr)tree) + 24) + 8);
     }
@@ -248,7 +249,7 @@ internal partial class Module1
       delete((void*)_Ptr);
       return;
     }
-    internal static unsafe sbyte* GetNodeIsNilFlagPointerD(std.RedBlackTreeB._Node* _Pnode)
+    internal static unsafe sbyte* GetNodeColorPointerB(std.RedBlackTreeB._Node* _Pnode)
     {
       return (sbyte*)(((IntPtr)_Pnode) + 20);
     }
@@ -256,7 +257,7 @@ internal partial class Module1
     {
       return (std.RedBlackTreeB._Node**)(((IntPtr)_Pnode) + 4);
     }
-    internal static unsafe std.RedBlackTreeB._Node** GetSortedMapHeadLinkB(std.SortedMapTree* tree)
+    internal static unsafe std.RedBlackTreeB._Node** GetSortedMapRightmostLink(std.SortedMapTree* tree)
     {
       return (std.RedBlackTreeB._Node**)(*(int*)(((IntPtr)tree) + 24) + 8);
     }
@@ -275,7 +276,7 @@ internal partial class Module1
       delete((void*)_Ptr);
       return;
     }
-    internal static unsafe void FreeAllocatorDoublesJf(std.NativeBlockJf* allocator, DoublePair* _Ptr, uint count)
+    internal static unsafe void FreeAllocatorDoublesJf(std.AllocatorJf* allocator, DoublePair* _Ptr, uint count)
     {
       delete((void*)_Ptr);
       return;
@@ -285,7 +286,7 @@ internal partial class Module1
       StepSetTreeIterator(iterator);
       return iterator;
     }
-    internal static unsafe void FreeAllocatorElementsJh(std.NativeBlockJh* allocator, std.ElementIb* _Ptr, uint count)
+    internal static unsafe void FreeAllocatorElementsJh(std.AllocatorJh* allocator, std.ElementIb* _Ptr, uint count)
     {
       delete((void*)_Ptr);
       return;
@@ -294,7 +295,7 @@ internal partial class Module1
     /// Fills _Count bytes with *_Val and returns the position just past them. With _Count 0 nothing
     /// is written and _Ptr is returned.
     /// </summary>
-    internal static unsafe Byte* CopyBytesWithCount(std.ByteAllocator* allocator, Byte* _Ptr, uint _Count, Byte* _Val)
+    internal static unsafe Byte* FillBytesWithCount(std.ByteAllocator* allocator, Byte* _Ptr, uint _Count, Byte* _Val)
     {
       byte* dest;
       uint remaining = _Count;
@@ -312,10 +313,10 @@ internal partial class Module1
       return (byte*)(((IntPtr)_Ptr) + (int)_Count);
     }
     /// <summary>
-    /// Same as CopyBytesWithCount for 4-byte values. The returned end is _Ptr + _Count * 4; for
+    /// Same as FillBytesWithCount for 4-byte values. The returned end is _Ptr + _Count * 4; for
     /// example, 5 values advance 20 bytes.
     /// </summary>
-    internal static unsafe uint* CopyUintsWithCount(std.UintAllocator* allocator, uint* _Ptr, uint _Count, uint* _Val)
+    internal static unsafe uint* FillUintsWithCount(std.UintAllocator* allocator, uint* _Ptr, uint _Count, uint* _Val)
     {
       uint* dest;
       uint remaining = _Count;
@@ -500,7 +501,7 @@ internal partial class Module1
     }
     internal static unsafe std.ElementIb* CopyRangeToElements(std.RangeAllocator* allocator, std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr)
     {
-      return CopyMapValuesToElements(_First, _Last, _Ptr, (std.NativeBlockJh*)(((IntPtr)allocator) + 8));
+      return CopyMapValuesToElements(_First, _Last, _Ptr, (std.AllocatorJh*)(((IntPtr)allocator) + 8));
     }
     /// <summary>
     /// Three-way partition of 8-byte entries. Each entry has a byte at offset 0 and a signed int
@@ -508,7 +509,7 @@ internal partial class Module1
     /// stores first and past-the-end of the run whose keys equal the pivot. Keys are compared
     /// inline; _Pred is not consulted.
     /// </summary>
-    internal static unsafe std.PairResult* IntroSortPairs(std.PairResult* result, std.ElementIb* _First, std.ElementIb* _Last, orvis.Pair_greater _Pred)
+    internal static unsafe std.PairResult* PartitionPairs(std.PairResult* result, std.ElementIb* _First, std.ElementIb* _Last, orvis.Pair_greater _Pred)
     {
       std.ElementIb* pivotFirst, greaterFirst, pivotLast, lessLast, greaterKey, left, right, previousPivotLast;
       // Middle entry by index. With 10 entries, the offset is 10 / 2 * 8 = 40 bytes, which is
@@ -1021,11 +1022,11 @@ internal partial class Module1
       }
       return result;
     }
-    internal static unsafe std.TreeLl._Node** GetTreeLlNodeLink(std.TreeLl._Node* _Pnode)
+    internal static unsafe std.TreeLl._Node** GetTreeLlNodeLeftLink(std.TreeLl._Node* _Pnode)
     {
       return (std.TreeLl._Node**)(_Pnode);
     }
-    internal static unsafe std.TreeLl._Node** GetMapKvHeadLink(std.MapKv* map)
+    internal static unsafe std.TreeLl._Node** GetMapKvRootLink(std.MapKv* map)
     {
       return (std.TreeLl._Node**)(*(int*)(((IntPtr)map) + 24) + 4);
     }
@@ -1079,7 +1080,7 @@ internal partial class Module1
       }
       return;
     }
-    internal static unsafe std.TreeLj._Node** GetMapKcHeadLink(std.MapKc* map)
+    internal static unsafe std.TreeLj._Node** GetMapKcRootLink(std.MapKc* map)
     {
       return (std.TreeLj._Node**)(*(int*)(((IntPtr)map) + 24) + 4);
     }
@@ -1150,10 +1151,10 @@ internal partial class Module1
     }
     internal static unsafe void DestroyStringRecordRange(std.StringRecordAllocator* allocator, std.StringRecord* _First, std.StringRecord* _Last)
     {
-      DestroyStringRecords(_First, _Last, (std.PointerPair*)(((IntPtr)allocator) + 8));
+      DestroyStringRecords(_First, _Last, (std.AllocatorLe*)(((IntPtr)allocator) + 8));
       return;
     }
-    internal static unsafe void FreeAllocatorStringLe(std.PointerPair* allocator, std.StringRecord* _Ptr, uint count)
+    internal static unsafe void FreeAllocatorStringLe(std.AllocatorLe* allocator, std.StringRecord* _Ptr, uint count)
     {
       delete((void*)_Ptr);
       return;
@@ -1210,7 +1211,7 @@ internal partial class Module1
     /// Resets each 28-byte record in place through a pointer to its capacity field at offset 24.
     /// Here -20 reaches the data at offset 4, and -4 reaches the size at offset 20.
     /// </summary>
-    internal static unsafe void DestroyStringRecords(std.StringRecord* _First, std.StringRecord* _Last, std.PointerPair* _Al)
+    internal static unsafe void DestroyStringRecords(std.StringRecord* _First, std.StringRecord* _Last, std.AllocatorLe* _Al)
     {
       if (_First != _Last)
       {

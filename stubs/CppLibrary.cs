@@ -56,7 +56,7 @@ internal partial class Module1
     /// <summary>
     /// Copies the map's values in key order into 8-byte entries: the key byte at +0, the int at +4.
     /// </summary>
-    internal static unsafe std.ElementIb* CopyMapValuesToElements(std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr, std.NativeBlockJh* allocator)
+    internal static unsafe std.ElementIb* CopyMapValuesToElements(std.SortedMapTree.iterator _First, std.SortedMapTree.iterator _Last, std.ElementIb* _Ptr, std.AllocatorJh* allocator)
     {
       std.SortedMapTree.const_iterator* position = (std.SortedMapTree.const_iterator*)&_First;
       int last = *(int*)(((IntPtr)(&_Last)) + 4);
@@ -70,7 +70,7 @@ internal partial class Module1
       }
       return _Ptr;
     }
-    internal static unsafe std.VectorElement* AllocateVectorElements(std.NativeBlockGf* allocator, uint count)
+    internal static unsafe std.VectorElement* AllocateVectorElements(std.AllocatorGf* allocator, uint count)
     {
       if (count > uint.MaxValue / 32U)
       {

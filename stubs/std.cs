@@ -8,10 +8,14 @@ using System.Runtime.InteropServices;
 
 namespace std
 {
+    internal struct AllocatorGf { }
     internal struct AllocatorJb { }
     internal struct AllocatorJd { }
+    internal struct AllocatorJf { }
+    internal struct AllocatorJh { }
     internal struct AllocatorJl { }
     internal struct AllocatorJm { }
+    internal struct AllocatorLe { }
     internal struct AllocatorLn { }
     internal struct AllocatorLo { }
     internal struct ByteAllocator { }
@@ -19,9 +23,6 @@ namespace std
     internal struct ByteSlot { }
     internal struct FixedVector { }
     internal struct MeasureHolder { }
-    internal struct NativeBlockGf { }
-    internal struct NativeBlockJf { }
-    internal struct NativeBlockJh { }
     internal struct PairResult { }
     internal struct PointerBlockGg { }
     internal struct PointerBlockIz { }
@@ -33,7 +34,6 @@ namespace std
     internal struct PointerBlockLh { }
     internal struct PointerBlockLi { }
     internal struct PointerBlockLm { }
-    internal struct PointerPair { }
     internal struct RangeAllocator { }
     internal struct StreamBase { }
     internal struct StringKy { }

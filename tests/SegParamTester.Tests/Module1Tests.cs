@@ -190,7 +190,7 @@ namespace SegParamTester.Tests
                 *(int*)(entries + 8 * i + 4) = keys[i];
             }
             byte* result = Block(8);
-            Module1.IntroSortPairs((std.PairResult*)result, (std.ElementIb*)entries, (std.ElementIb*)(entries + 8 * keys.Length), default(orvis.Pair_greater));
+            Module1.PartitionPairs((std.PairResult*)result, (std.ElementIb*)entries, (std.ElementIb*)(entries + 8 * keys.Length), default(orvis.Pair_greater));
 
             int low = (*(int*)result - (int)entries) / 8, high = (*(int*)(result + 4) - (int)entries) / 8;
             int[] after = Enumerable.Range(0, keys.Length).Select(i => *(int*)(entries + 8 * i + 4)).ToArray();
