@@ -16,16 +16,10 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IteratorsDiffer(std.SortedMapTree.const_iterator* iterator, std.SortedMapTree.const_iterator* _Right)
     {
-      uint container = (uint)*(int*)(((IntPtr)iterator) + 0);
-      int hasContainer;
-      if (container == 0U) hasContainer = 0;
-      else 
-      {
-        hasContainer = 1;
-      }
+      int container = *(int*)(((IntPtr)iterator) + 0);
       // A null container on the left fails even when the right one is also null, so two detached
       // iterators are never treated as comparable.
-      if (hasContainer == 0 || (int)container != *(int*)(((IntPtr)_Right) + 0))
+      if (container == 0 || container != *(int*)(((IntPtr)_Right) + 0))
       {
         _invalid_parameter_noinfo();
       }
@@ -102,7 +96,7 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsByteLessThan(std.ByteComparer* comparer, Byte* _Left, Byte* _Right)
     {
-      return (((Byte)((((uint)(*_Left)) < ((uint)(*_Right)))?(int)1:(int)0)) != ((Byte)0));
+      return *_Left < *_Right;
     }
     internal static unsafe sbyte* GetNodeIsNilFlagPointerB(std.RedBlackTreeB._Node* _Pnode)
     {
@@ -181,14 +175,8 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsSameSortedMapIterator(std.SortedMapTree.const_iterator* iterator, std.SortedMapTree.const_iterator* _Right)
     {
-      uint container = (uint)*(int*)(((IntPtr)iterator) + 0);
-      int hasContainer;
-      if (container == 0U) hasContainer = 0;
-      else 
-      {
-        hasContainer = 1;
-      }
-      if (hasContainer == 0 || (int)container != *(int*)(((IntPtr)_Right) + 0))
+      int container = *(int*)(((IntPtr)iterator) + 0);
+      if (container == 0 || container != *(int*)(((IntPtr)_Right) + 0))
       {
         _invalid_parameter_noinfo();
       }
@@ -206,14 +194,8 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsSameSetTreeIterator(std.SetTree.const_iterator* iterator, std.SetTree.const_iterator* _Right)
     {
-      uint container = (uint)*(int*)(((IntPtr)iterator) + 0);
-      int hasContainer;
-      if (container == 0U) hasContainer = 0;
-      else 
-      {
-        hasContainer = 1;
-      }
-      if (hasContainer == 0 || (int)container != *(int*)(((IntPtr)_Right) + 0))
+      int container = *(int*)(((IntPtr)iterator) + 0);
+      if (container == 0 || container != *(int*)(((IntPtr)_Right) + 0))
       {
         _invalid_parameter_noinfo();
       }
@@ -325,7 +307,7 @@ internal partial class Module1
       {
         do 
         {
-          *(int*)dest = *(int*)_Val;
+          *dest = *_Val;
           remaining = remaining - 1U;
           dest = (uint*)(((IntPtr)dest) + 4);
         }
@@ -393,7 +375,7 @@ internal partial class Module1
     internal static unsafe double* CopyDoublesForward(double* _First, double* _Last, double* _Dest)
     {
       int byteCount;
-      int count = ((int)(((int)((((ulong)_Last) - ((ulong)_First))))) / 8);
+      int count = (int)((ulong)_Last - (ulong)_First) / 8;
       byteCount = (count) * 8;
       ulong end = (((ulong)byteCount) + ((ulong)_Dest));
       if (0 < count)
@@ -404,7 +386,7 @@ internal partial class Module1
     }
     internal static unsafe Byte* CopyBytesRangeForward(std.ByteAllocator* allocator, Byte* _First, Byte* _Last, Byte* _Ptr)
     {
-      uint count = (uint)((int)(((int)((((ulong)_Last) - ((ulong)_First))))));
+      uint count = (uint)((ulong)_Last - (ulong)_First);
       ulong end = (((ulong)((int)count)) + ((ulong)_Ptr));
       if (0U < count)
       {
@@ -418,7 +400,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Byte* CopyBytesRangeBackward(Byte* _First, Byte* _Last, Byte* _Dest)
     {
-      int count = (int)(((int)((((ulong)_Last) - ((ulong)_First)))));
+      int count = (int)((ulong)_Last - (ulong)_First);
       byte* start = (byte*)(((IntPtr)_Dest) - count);
       if (0 < count)
       {
@@ -447,7 +429,7 @@ internal partial class Module1
     {
       int byteCount;
       uint* start;
-      int count = ((int)(((int)((((ulong)_Last) - ((ulong)_First))) >> 2)));
+      int count = (int)((ulong)_Last - (ulong)_First) >> 2;
       byteCount = count * 4;
       start = (uint*)(((IntPtr)_Dest) - byteCount);
       if (0 < count)
@@ -477,19 +459,10 @@ internal partial class Module1
       {
         do 
         {
-          int matches;
           if ((*(double*)(((IntPtr)_Val) + 0)) == (*(double*)(((IntPtr)_First) + 0))
             && (*(double*)(((IntPtr)_Val) + 8)) == (*(double*)(((IntPtr)_First) + 8))
             && (*(double*)(((IntPtr)_Val) + 16)) == (*(double*)(((IntPtr)_First) + 16))
             && (*(double*)(((IntPtr)_Val) + 24)) == (*(double*)(((IntPtr)_First) + 24)))
-          {
-            matches = 1;
-          }
-          else
-          {
-            matches = 0;
-          }
-          if (((Byte)matches) != ((Byte)0))
           {
             break;
           }
@@ -514,7 +487,7 @@ internal partial class Module1
       std.ElementIb* pivotFirst, greaterFirst, pivotLast, lessLast, greaterKey, left, right, previousPivotLast;
       // Middle entry by index. With 10 entries, the offset is 10 / 2 * 8 = 40 bytes, which is
       // entry 5.
-      std.ElementIb* mid = (std.ElementIb*)(((IntPtr)_First) + ((((int)(((int)((((ulong)_Last) - ((ulong)_First)))))) / 8) / 2) * 8);
+      std.ElementIb* mid = (std.ElementIb*)(((IntPtr)_First) + (int)((ulong)_Last - (ulong)_First) / 8 / 2 * 8);
       // _Last - 8 is the final entry, so the median step sees an inclusive range.
       MedianOfThreePairs(_First, mid, (std.ElementIb*)(((IntPtr)_Last) - 8), _Pred);
       pivotFirst = mid;
@@ -690,7 +663,7 @@ internal partial class Module1
       uint step;
       std.ElementIb* lastMid, firstMid;
       int doubleStep;
-      int count = ((int)(((int)((((ulong)_Last) - ((ulong)_First)))))) / 8;
+      int count = (int)((ulong)_Last - (ulong)_First) / 8;
       // Above 40, takes the median of three medians, each of three sampled entries. For example,
       // count 47 gives step (47 + 1) / 8 = 6, and samples at 0, 6 and 12 entries from _First,
       // around _Mid, and back from _Last.
@@ -748,7 +721,7 @@ internal partial class Module1
       byte savedByteThird;
       uint savedKeySecond;
       byte savedByteSecond;
-      if (((int)(*(int*)(((IntPtr)_Mid) + 4))) > ((int)(*(int*)(((IntPtr)_First) + 4))) && _Mid != _First)
+      if (*(int*)(((IntPtr)_Mid) + 4) > *(int*)(((IntPtr)_First) + 4) && _Mid != _First)
       {
         uint savedKeyFirst;
         byte savedByteFirst = *(byte*)_Mid;
@@ -764,7 +737,7 @@ internal partial class Module1
         }
       }
       lastKeyAddress = (std.ElementIb*)(((IntPtr)_Last) + 4);
-      if (((int)(*(int*)lastKeyAddress)) > ((int)(*(int*)(((IntPtr)_Mid) + 4))) && _Last != _Mid)
+      if (*(int*)lastKeyAddress > *(int*)(((IntPtr)_Mid) + 4) && _Last != _Mid)
       {
         savedByteSecond = *(byte*)_Last;
         *(byte*)_Last = *(byte*)_Mid;
@@ -778,7 +751,7 @@ internal partial class Module1
           *(int*)midKeySecond = (int)savedKeySecond;
         }
       }
-      if (((int)(*(int*)(((IntPtr)_Mid) + 4))) > ((int)(*(int*)(((IntPtr)_First) + 4))) && _Mid != _First)
+      if (*(int*)(((IntPtr)_Mid) + 4) > *(int*)(((IntPtr)_First) + 4) && _Mid != _First)
       {
         savedByteThird = *(byte*)_Mid;
         *(byte*)_Mid = *(byte*)_First;
@@ -824,13 +797,7 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool WriteFileByte(sbyte _Byte, _iobuf* _File)
     {
-      int written;
-      if (fputc((int)_Byte, _File) == -1) written = 0;
-      else 
-      {
-        written = 1;
-      }
-      return (((Byte)written) != ((Byte)0));
+      return fputc(_Byte, _File) != -1;
     }
     /// <summary>
     /// Frees the separate block only when capacity is 16 or more. It then restores capacity 15,
@@ -840,7 +807,7 @@ internal partial class Module1
     internal static unsafe void ResetStringKy(std.StringKy* text)
     {
       std.StringKy* capacity = (std.StringKy*)(((IntPtr)text) + 24);
-      if (((uint)16U) <= ((uint)(*(int*)capacity)))
+      if (16U <= (uint)*(int*)capacity)
       {
         delete(*(int*)(((IntPtr)text) + 4));
       }
@@ -852,7 +819,7 @@ internal partial class Module1
     internal static unsafe void ResetStringKz(std.StringKz* text)
     {
       std.StringKz* capacity = (std.StringKz*)(((IntPtr)text) + 24);
-      if (((uint)16U) <= ((uint)(*(int*)capacity)))
+      if (16U <= (uint)*(int*)capacity)
       {
         delete(*(int*)(((IntPtr)text) + 4));
       }
@@ -870,7 +837,7 @@ internal partial class Module1
     {
       System.Windows.Forms.Application.EnableVisualStyles();
       System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-      System.Windows.Forms.Application.Run((global::System.Windows.Forms.Form)new global::SegParamTester.Form1());
+      System.Windows.Forms.Application.Run(new global::SegParamTester.Form1());
       return 0;
     }
     /// <summary>
@@ -915,14 +882,8 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsSameMapKvIterator(std.MapKv.const_iterator* iterator, std.MapKv.const_iterator* _Right)
     {
-      uint container = (uint)*(int*)(((IntPtr)iterator) + 0);
-      int hasContainer;
-      if (container == 0U) hasContainer = 0;
-      else 
-      {
-        hasContainer = 1;
-      }
-      if (hasContainer == 0 || (int)container != *(int*)(((IntPtr)_Right) + 0))
+      int container = *(int*)(((IntPtr)iterator) + 0);
+      if (container == 0 || container != *(int*)(((IntPtr)_Right) + 0))
       {
         _invalid_parameter_noinfo();
       }
@@ -931,14 +892,8 @@ internal partial class Module1
     [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsSameMapKcIterator(std.MapKc.const_iterator* iterator, std.MapKc.const_iterator* _Right)
     {
-      uint container = (uint)*(int*)(((IntPtr)iterator) + 0);
-      int hasContainer;
-      if (container == 0U) hasContainer = 0;
-      else 
-      {
-        hasContainer = 1;
-      }
-      if (hasContainer == 0 || (int)container != *(int*)(((IntPtr)_Right) + 0))
+      int container = *(int*)(((IntPtr)iterator) + 0);
+      if (container == 0 || container != *(int*)(((IntPtr)_Right) + 0))
       {
         _invalid_parameter_noinfo();
       }
@@ -961,8 +916,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int CompareStringRecord(std.StringRecord* record, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
     {
-      int lengthResult, result;
-      uint compared, compareCount, available;
+      int compared, result;
+      uint compareCount, available;
       uint size = (uint)*(int*)(((IntPtr)record) + 20);
       if (size < _Off)
       {
@@ -984,7 +939,7 @@ internal partial class Module1
       sbyte* data;
       // Records with capacity 16 or more keep their text in a separate block whose pointer is at
       // offset 4; smaller ones keep the characters inline from offset 4.
-      if (((uint)16U) <= ((uint)(*(int*)(((IntPtr)record) + 24))))
+      if (16U <= (uint)*(int*)(((IntPtr)record) + 24))
       {
         data = (sbyte*)(*(int*)(((IntPtr)record) + 4));
       }
@@ -992,10 +947,10 @@ internal partial class Module1
       {
         data = (sbyte*)(((IntPtr)record) + 4);
       }
-      compared = (uint)CompareChars(data + (int)_Off, _Ptr, compareCount);
-      if (compared != 0U)
+      compared = CompareChars(data + (int)_Off, _Ptr, compareCount);
+      if (compared != 0)
       {
-        result = (int)compared;
+        result = compared;
       }
       else
       {
@@ -1003,22 +958,16 @@ internal partial class Module1
         // against "ab" compares 2 equal characters and returns 1.
         if (_N0 < _Count)
         {
-          lengthResult = -1;
+          result = -1;
+        }
+        else if (_N0 != _Count)
+        {
+          result = 1;
         }
         else
         {
-          int longer;
-          if (_N0 != _Count)
-          {
-            longer = 1;
-          }
-          else
-          {
-            longer = 0;
-          }
-          lengthResult = longer;
+          result = 0;
         }
-        result = lengthResult;
       }
       return result;
     }
@@ -1039,7 +988,7 @@ internal partial class Module1
     {
       sbyte* rightData;
       uint rightSize = (uint)*(int*)(((IntPtr)_Right) + 20);
-      if (((uint)16U) <= ((uint)(*(int*)(((IntPtr)_Right) + 24))))
+      if (16U <= (uint)*(int*)(((IntPtr)_Right) + 24))
       {
         rightData = (sbyte*)(*(int*)(((IntPtr)_Right) + 4));
       }
@@ -1047,7 +996,7 @@ internal partial class Module1
       {
         rightData = (sbyte*)(((IntPtr)_Right) + 4);
       }
-      return (((Byte)((CompareStringRecord(_Left, 0U, (uint)*(int*)(((IntPtr)_Left) + 20), rightData, rightSize) < 0)?(int)1:(int)0)) != ((Byte)0));
+      return CompareStringRecord(_Left, 0U, (uint)*(int*)(((IntPtr)_Left) + 20), rightData, rightSize) < 0;
     }
     internal static unsafe sbyte* GetTreeLjNodeIsNilFlag(std.TreeLj._Node* _Pnode)
     {
@@ -1218,7 +1167,7 @@ internal partial class Module1
         std.StringRecord* capacity = (std.StringRecord*)(((IntPtr)_First) + 24);
         do 
         {
-          if (((uint)16U) <= ((uint)(*(int*)capacity)))
+          if (16U <= (uint)*(int*)capacity)
           {
             delete(*(int*)(((IntPtr)capacity) + -20));
           }

@@ -111,7 +111,7 @@ internal partial class Module1
       }
       uint count = Math.Min(_Count, size - _Off);
       sbyte* source;
-      if (((uint)16U) <= ((uint)(*(int*)(((IntPtr)_Right) + 24))))
+      if (16U <= (uint)*(int*)(((IntPtr)_Right) + 24))
       {
         source = (sbyte*)(*(int*)(((IntPtr)_Right) + 4));
       }
