@@ -958,7 +958,7 @@ namespace SegParamTester
 
             /* Nothing needed. */
             if (radioNone.Checked) {
-                updateImageOutofdatenessInfo(); ;
+                updateImageOutofdatenessInfo();
                 listViewImages.Focus();
                 return;
             }
