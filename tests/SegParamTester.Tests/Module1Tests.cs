@@ -154,7 +154,7 @@ namespace SegParamTester.Tests
         }
 
         [Fact]
-        public void StringRecordsCompareAsUnsignedBytesShorterFirstAndMoveThroughCmb()
+        public void StringRecordsCompareAsUnsignedBytesShorterFirstAndMoveAsCopies()
         {
             std.StringRecord* abc = Record("abc");
             Assert.Equal(1, Compare(abc, 0U, "ab"));
